@@ -24,7 +24,7 @@ public static class MsixHives
 
     public static MsixHiveInfo Describe(RegistryHive hive)
     {
-        var name = Path.GetFileName(hive.HivePath) ?? string.Empty;
+        var name = Path.GetFileName(hive.HivePath.Replace('\\', '/')) ?? string.Empty;
         // Matching is case-insensitive and needs the backslash on both sides, so a folder merely
         // named Helium elsewhere or a forward-slash path does not count.
         var inHelium = hive.HivePath.IndexOf("\\SystemAppData\\Helium\\", StringComparison.OrdinalIgnoreCase) >= 0;
