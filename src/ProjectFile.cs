@@ -25,9 +25,9 @@ public static class ProjectFile
         var json = File.ReadAllText(path);
         // Only the first token after an optional opening bracket is inspected, e.g. ["C:\a"] and
         // [] both read as the old string-array shape.
-        var firstChar = json.TrimStart().TrimStart('[').TrimStart();
+        var afterBracket = json.TrimStart().TrimStart('[').TrimStart();
 
-        if (firstChar.StartsWith("\"", StringComparison.Ordinal) || firstChar.StartsWith("]", StringComparison.Ordinal))
+        if (afterBracket.StartsWith("\"", StringComparison.Ordinal) || afterBracket.StartsWith("]", StringComparison.Ordinal))
         {
             // A null result is treated as an empty project, and empty paths are dropped in both
             // formats.
